@@ -1,0 +1,72 @@
+using UnityEngine;
+using Assets.Scripts.Wind.Pattern;
+using Assets.Scripts.Wind.Audio;
+
+
+sealed class TimeBomb : NormalBomb {
+
+	[Tooltip ("Time for bomb explosion in second")]
+	[SerializeField]
+	float timeToBomb = 6;
+	float endTime;
+
+	SpriteFont timerText;
+
+	[SerializeField]
+	AudioClip timerSound;
+
+	readonly int maxLenghtNumbber = 60;
+	void Awake(){
+		timerText = transform.FindChild ("text").GetComponent<SpriteFont> ();
+	}
+	void Start(){
+		timerText.gameObject.SetActive (false);
+	}
+
+	void OnCollisionEnter2D(Collision2D other){
+		// isHaveBehavior is set when the countdown starts, so later hits do not restart it.
+		if (isHaveBehavior) {
+			return;
+		}
+		if (other.gameObject.tag == "Rocket") {
+			other.gameObject.GetComponent<Rocket> ().Bomb ();
+			StartBomb ();
+		} else if (other.gameObject.tag == "Target") {
+			StartBomb ();
+		}
+	}
+
+	void StartBomb(){
+	 keepPlayingID  = AudioManager.Instance.PlayAudio (timerSound, true, false);
+		// The stored time is divided by 60 and the display multiplies back by 60, so the default 6
+		// lasts 0.1 s and counts down from 6.
+		endTime = Time.time + timeToBomb / maxLenghtNumbber;
+		timerText.gameObject.SetActive (true);
+
+		timerText.SetText (endTime.ToString ());
+		isHaveBehavior = true;
+
+		// Extends the end check by the countdown length plus one second.
+		GameManager.Instance.AddMoreTimeForCheckFinish (timeToBomb / maxLenghtNumbber+1);
+
+	}
+
+	void LateUpdate(){
+		// Stops updating once the bomb has exploded or before it was triggered.
+		if (!isHaveBehavior || isBombed) {
+		
+			return;
+		}
+
+		if (endTime > Time.time) {
+			
+			// Ceiling keeps the count from showing 0 until the countdown has ended.
+			int number = Mathf.CeilToInt ((endTime - Time.time) * maxLenghtNumbber);
+
+
+
+			timerText.SetText (number.ToString ());
+		}else
+			DoBomb ();
+	}
+}
