@@ -9,6 +9,7 @@ sealed class TimeBomb : NormalBomb {
 	[SerializeField]
 	float timeToBomb = 6;
 	float endTime;
+	bool isHaveBehavior;
 
 	SpriteFont timerText;
 
@@ -37,7 +38,7 @@ sealed class TimeBomb : NormalBomb {
 	}
 
 	void StartBomb(){
-	 keepPlayingID  = AudioManager.Instance.PlayAudio (timerSound, true, false);
+	 audioIndex  = AudioManager.Instance.PlayAudio (timerSound, true, false);
 		// The stored time is divided by 60 and the display multiplies back by 60, so the default 6
 		// lasts 0.1 s and counts down from 6.
 		endTime = Time.time + timeToBomb / maxLenghtNumbber;
@@ -53,7 +54,7 @@ sealed class TimeBomb : NormalBomb {
 
 	void LateUpdate(){
 		// Stops updating once the bomb has exploded or before it was triggered.
-		if (!isHaveBehavior || isBombed) {
+		if (!isHaveBehavior || tacDungDaCham) {
 		
 			return;
 		}
@@ -67,6 +68,6 @@ sealed class TimeBomb : NormalBomb {
 
 			timerText.SetText (number.ToString ());
 		}else
-			DoBomb ();
+			TacDungNo ();
 	}
 }

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BreakableItem : Breakable
+{
+    void OnCollisionEnter2D(Collision2D other)
+    {
+        Break();
+    }
+}

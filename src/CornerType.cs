@@ -1,0 +1,6 @@
+public enum CornerType
+{
+    NoThing,
+    NoCorner,
+    Corner
+}

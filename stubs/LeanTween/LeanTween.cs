@@ -1,0 +1,113 @@
+// Stand-in for the LeanTween tween library: starts tweens and advances them every frame.
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LeanTween : MonoBehaviour
+{
+    static LeanTween instance;
+
+    readonly List<LTDescr> tweens = new List<LTDescr>();
+
+    public static LTDescr move(RectTransform rectTrans, Vector3 to, float time)
+    {
+        Vector3 from = Vector3.zero;
+        return Add(new LTDescr(rectTrans, time,
+            () => from = rectTrans.anchoredPosition,
+            t => rectTrans.anchoredPosition = Lerp(from, to, t)));
+    }
+
+    public static LTDescr move(GameObject gameObject, Vector3 to, float time)
+    {
+        Transform tr = gameObject.transform;
+        Vector3 from = Vector3.zero;
+        return Add(new LTDescr(gameObject, time,
+            () => from = tr.position,
+            t => tr.position = Lerp(from, to, t)));
+    }
+
+    public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
+    {
+        Transform tr = gameObject.transform;
+        Vector3 from = Vector3.zero;
+        return Add(new LTDescr(gameObject, time,
+            () => from = tr.localScale,
+            t => tr.localScale = Lerp(from, to, t)));
+    }
+
+    public static LTDescr rotateLocal(GameObject gameObject, Vector3 to, float time)
+    {
+        Transform tr = gameObject.transform;
+        Vector3 from = Vector3.zero;
+        return Add(new LTDescr(gameObject, time,
+            () => from = tr.localEulerAngles,
+            t => tr.localRotation = Quaternion.Euler(Lerp(from, to, t))));
+    }
+
+    public static LTDescr rotateZ(GameObject gameObject, float to, float time)
+    {
+        Transform tr = gameObject.transform;
+        float from = 0f;
+        return Add(new LTDescr(gameObject, time,
+            () => from = tr.eulerAngles.z,
+            t =>
+            {
+                Vector3 e = tr.eulerAngles;
+                tr.eulerAngles = new Vector3(e.x, e.y, Lerp(from, to, t));
+            }));
+    }
+
+    public static LTDescr color(RectTransform rectTrans, Color to, float time)
+    {
+        Color from = to;
+        LTDescr d = null;
+        d = new LTDescr(rectTrans, time,
+            () =>
+            {
+                Image image = rectTrans.GetComponent<Image>();
+                from = d.HasFromColor ? d.FromColor : image != null ? image.color : to;
+            },
+            t =>
+            {
+                Image image = rectTrans.GetComponent<Image>();
+                if (image != null)
+                {
+                    image.color = new Color(Lerp(from.r, to.r, t), Lerp(from.g, to.g, t), Lerp(from.b, to.b, t), Lerp(from.a, to.a, t));
+                }
+            });
+        return Add(d);
+    }
+
+    static float Lerp(float from, float to, float t)
+    {
+        return t >= 1f ? to : from + (to - from) * t;
+    }
+
+    static Vector3 Lerp(Vector3 from, Vector3 to, float t)
+    {
+        return t >= 1f ? to : new Vector3(Lerp(from.x, to.x, t), Lerp(from.y, to.y, t), Lerp(from.z, to.z, t));
+    }
+
+    static LTDescr Add(LTDescr descr)
+    {
+        if (instance == null)
+        {
+            GameObject go = new GameObject("~LeanTween");
+            DontDestroyOnLoad(go);
+            instance = go.AddComponent<LeanTween>();
+        }
+        instance.tweens.Add(descr);
+        return descr;
+    }
+
+    void Update()
+    {
+        foreach (LTDescr descr in tweens.ToArray())
+        {
+            if (descr.Advance(Time.deltaTime))
+            {
+                tweens.Remove(descr);
+            }
+        }
+    }
+}
