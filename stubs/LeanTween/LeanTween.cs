@@ -11,37 +11,31 @@ public class LeanTween : MonoBehaviour
 
     public static LTDescr move(RectTransform rectTrans, Vector3 to, float time)
     {
-        Vector3 from = Vector3.zero;
-        return Add(new LTDescr(rectTrans, time,
-            () => from = rectTrans.anchoredPosition,
-            t => rectTrans.anchoredPosition = Lerp(from, to, t)));
+        return Vector(rectTrans, () => rectTrans.anchoredPosition, v => rectTrans.anchoredPosition = v, to, time);
     }
 
     public static LTDescr move(GameObject gameObject, Vector3 to, float time)
     {
         Transform tr = gameObject.transform;
-        Vector3 from = Vector3.zero;
-        return Add(new LTDescr(gameObject, time,
-            () => from = tr.position,
-            t => tr.position = Lerp(from, to, t)));
+        return Vector(gameObject, () => tr.position, v => tr.position = v, to, time);
     }
 
     public static LTDescr scale(GameObject gameObject, Vector3 to, float time)
     {
         Transform tr = gameObject.transform;
-        Vector3 from = Vector3.zero;
-        return Add(new LTDescr(gameObject, time,
-            () => from = tr.localScale,
-            t => tr.localScale = Lerp(from, to, t)));
+        return Vector(gameObject, () => tr.localScale, v => tr.localScale = v, to, time);
     }
 
     public static LTDescr rotateLocal(GameObject gameObject, Vector3 to, float time)
     {
         Transform tr = gameObject.transform;
+        return Vector(gameObject, () => tr.localEulerAngles, v => tr.localRotation = Quaternion.Euler(v), to, time);
+    }
+
+    static LTDescr Vector(Object target, System.Func<Vector3> get, System.Action<Vector3> set, Vector3 to, float time)
+    {
         Vector3 from = Vector3.zero;
-        return Add(new LTDescr(gameObject, time,
-            () => from = tr.localEulerAngles,
-            t => tr.localRotation = Quaternion.Euler(Lerp(from, to, t))));
+        return Add(new LTDescr(target, time, () => from = get(), t => set(Lerp(from, to, t))));
     }
 
     public static LTDescr rotateZ(GameObject gameObject, float to, float time)

@@ -1,5 +1,7 @@
 // Stand-in for the native pop-up plug-in: a device dialog kept on show until the host answers it.
+// A pop-up shown while another is on show waits and shows once the earlier one is answered.
 using System;
+using System.Collections.Generic;
 
 namespace NativeExtensions.PopUp
 {
@@ -12,6 +14,7 @@ namespace NativeExtensions.PopUp
         }
 
         Action<PopUpResult> callback;
+        readonly Queue<Action> waiting = new Queue<Action>();
 
         public string Title { get; private set; }
         public string Message { get; private set; }
@@ -40,6 +43,10 @@ namespace NativeExtensions.PopUp
             Message = null;
             Url = null;
             IsShowing = false;
+            if (waiting.Count > 0)
+            {
+                waiting.Dequeue()();
+            }
             if (answered != null)
             {
                 answered(result);
@@ -48,6 +55,11 @@ namespace NativeExtensions.PopUp
 
         void Show(string title, string message, string url, Action<PopUpResult> callback)
         {
+            if (IsShowing)
+            {
+                waiting.Enqueue(() => Show(title, message, url, callback));
+                return;
+            }
             Title = title;
             Message = message;
             Url = url;

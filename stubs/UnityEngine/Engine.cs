@@ -31,6 +31,8 @@ namespace UnityEngine
         internal static bool inFrame;
         internal static int frame;
         internal static float time;
+        // While FixedUpdate runs, Time.time is the fixed time, which trails the frame's time as in Unity.
+        internal static bool fixedStep;
         internal static string pendingScene;
         internal static bool quitting;
         private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
@@ -292,10 +294,12 @@ namespace UnityEngine
             try
             {
                 frame++;
-                time += Time.fixedDeltaTime;
+                time = (float)(frame * 0.02);
                 Input.BeginFrame();
                 RunStarts();
+                fixedStep = true;
                 ForEachLive("FixedUpdate");
+                fixedStep = false;
                 Physics2D.Simulate(Time.fixedDeltaTime);
                 StepCoroutines(true);
                 RunStarts();

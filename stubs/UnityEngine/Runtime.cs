@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     public class Time
     {
-        public static float time { get { return Engine.time; } }
+        public static float time { get { return Engine.fixedStep ? Engine.time - fixedDeltaTime : Engine.time; } }
         public static float deltaTime { get { return fixedDeltaTime; } }
         public static float fixedDeltaTime { get { return 0.02f; } }
         public static int frameCount { get { return Engine.frame; } }
