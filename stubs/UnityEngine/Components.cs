@@ -78,13 +78,12 @@ namespace UnityEngine
         /// <summary>The state last played (host API).</summary>
         public string playedState { get; private set; }
 
-        /// <summary>Whether the trigger was set and not yet reset (host API).</summary>
+        /// <summary>Whether the trigger was set (host API).</summary>
         public bool IsTriggerSet(string name) { return _triggers.Contains(name); }
 
         public void SetBool(string name, bool value) { _bools[name] = value; }
         public bool GetBool(string name) { return _bools.TryGetValue(name, out var v) && v; }
         public void SetTrigger(string name) { if (!_triggers.Contains(name)) _triggers.Add(name); }
-        public void ResetTrigger(string name) { _triggers.Remove(name); }
         public void Play(string stateName) { playedState = stateName; }
     }
 

@@ -205,8 +205,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return _enabled && go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -220,8 +218,6 @@ namespace UnityEngine
             Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, due = Time.time + time });
         }
 
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == (object)this); }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             var co = new Coroutine { owner = this, routine = routine };
@@ -229,8 +225,6 @@ namespace UnityEngine
             Engine.Step(co);
             return co;
         }
-
-        public void StopAllCoroutines() { Engine.coroutines.RemoveAll(c => c.owner == (object)this); }
     }
 
     public class Transform : Component, IEnumerable

@@ -13,7 +13,6 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public float mass { get; set; } = 1;
         public float drag { get; set; }
-        public Vector2 position { get { return transform.position; } }
 
         public void AddForce(Vector2 force) { velocity += force / mass * Time.fixedDeltaTime; }
     }
@@ -98,27 +97,17 @@ namespace UnityEngine
         internal override Vector2[] Corners() { return points; }
     }
 
-    public sealed class CircleCollider2D : Collider2D
-    {
-        public float radius { get; set; } = 0.5f;
-
-        internal override Vector2[] Corners() { return Box(Vector2.one * radius * 2); }
-    }
-
     public class Collision2D
     {
         public Collision2D(Collider2D collider) { this.collider = collider; }
 
         public Collider2D collider { get; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
-        public float distance { get; internal set; }
 
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
@@ -162,7 +151,7 @@ namespace UnityEngine
                 if (enter < best)
                 {
                     best = enter;
-                    hit = new RaycastHit2D { collider = col, point = origin + dir * enter, distance = enter };
+                    hit = new RaycastHit2D { collider = col };
                 }
             }
             return hit;

@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float time { get { return Engine.fixedStep ? Engine.time - fixedDeltaTime : Engine.time; } }
         public static float deltaTime { get { return fixedDeltaTime; } }
         public static float fixedDeltaTime { get { return 0.02f; } }
-        public static int frameCount { get { return Engine.frame; } }
     }
 
     public enum KeyCode
@@ -81,7 +80,6 @@ namespace UnityEngine
     public sealed class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void LogWarning(object message) { Console.WriteLine(message); }
         public static void LogError(object message) { Console.Error.WriteLine(message); }
     }
 
