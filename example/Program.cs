@@ -39,7 +39,8 @@ static class Program
         Console.WriteLine("Playing map " + player.MapId + "; tapping at the target");
         Host.Tap(Camera.main.WorldToScreenPoint(target.transform.position));
         Host.Frame();
-        Console.WriteLine("Rocket fired toward " + target.transform.position);
+        var rocket = GameObject.FindObjectOfType<Rocket>();
+        Console.WriteLine(rocket ? "Rocket fired from " + rocket.transform.position + " toward the target at " + target.transform.position : "No rocket fired");
 
         bool thawed = false, collected = false;
         for (var i = 0; i < 1000 && !game.WinPanel.activeSelf && !game.LosePanel.activeSelf; i++)
