@@ -54,16 +54,16 @@ public class LeanTween : MonoBehaviour
     public static LTDescr color(RectTransform rectTrans, Color to, float time)
     {
         Color from = to;
+        Image image = null;
         LTDescr d = null;
         d = new LTDescr(rectTrans, time,
             () =>
             {
-                Image image = rectTrans.GetComponent<Image>();
+                image = rectTrans.GetComponent<Image>();
                 from = d.HasFromColor ? d.FromColor : image != null ? image.color : to;
             },
             t =>
             {
-                Image image = rectTrans.GetComponent<Image>();
                 if (image != null)
                 {
                     image.color = new Color(Lerp(from.r, to.r, t), Lerp(from.g, to.g, t), Lerp(from.b, to.b, t), Lerp(from.a, to.a, t));

@@ -36,7 +36,7 @@ namespace UnityEngine
                 if (!Engine.IsLive(go)) continue;
                 foreach (var c in go.components)
                 {
-                    if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+                    if (type.IsInstanceOfType(c)) return c;
                 }
             }
             return null;

@@ -188,6 +188,7 @@ namespace UnityEngine
 
         internal static void Simulate(float step)
         {
+            var live = Live().ToList();
             foreach (var body in Engine.bodies.ToList())
             {
                 if (body.destroyed || !Engine.IsLive(body.gameObject)) continue;
@@ -204,7 +205,7 @@ namespace UnityEngine
                 }
                 var delta = body.velocity * step;
                 if (delta == Vector2.zero) continue;
-                var hitTime = body.isKinematic ? 1f : TimeOfImpact(body, delta);
+                var hitTime = body.isKinematic ? 1f : TimeOfImpact(body, delta, live);
                 if (hitTime < 1f)
                 {
                     delta *= hitTime;
@@ -212,20 +213,18 @@ namespace UnityEngine
                 }
                 body.transform.position += (Vector3)delta;
             }
-            UpdateContacts();
+            UpdateContacts(live);
         }
 
-        private static float TimeOfImpact(Rigidbody2D body, Vector2 delta)
+        private static float TimeOfImpact(Rigidbody2D body, Vector2 delta, List<Collider2D> live)
         {
-            var live = Live();
-            var mine = live.Where(c => !c.isTrigger && c.attachedRigidbody == body).ToList();
+            var mine = live.Where(c => !c.isTrigger && c.attachedRigidbody == body).Select(c => c.bounds).ToList();
             var best = 1f;
             foreach (var other in live.Where(c => !c.isTrigger && c.attachedRigidbody != body))
             {
                 var b = other.bounds;
-                foreach (var col in mine)
+                foreach (var a in mine)
                 {
-                    var a = col.bounds;
                     float enter = float.MinValue, exit = float.MaxValue;
                     if (!Axis(a.min.x, a.max.x, b.min.x, b.max.x, delta.x, ref enter, ref exit)) continue;
                     if (!Axis(a.min.y, a.max.y, b.min.y, b.max.y, delta.y, ref enter, ref exit)) continue;
@@ -245,18 +244,18 @@ namespace UnityEngine
             return true;
         }
 
-        private static void UpdateContacts()
+        private static void UpdateContacts(List<Collider2D> live)
         {
-            var live = Live().ToList();
+            var bounds = live.Select(c => c.bounds).ToList();
+            var bodies = live.Select(c => c.attachedRigidbody).ToList();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (var i = 0; i < live.Count; i++)
             {
                 for (var j = i + 1; j < live.Count; j++)
                 {
-                    Collider2D a = live[i], b = live[j];
-                    Rigidbody2D ra = a.attachedRigidbody, rb = b.attachedRigidbody;
+                    Rigidbody2D ra = bodies[i], rb = bodies[j];
                     if ((ra == null && rb == null) || ra == rb) continue;
-                    if (Overlap(a.bounds, b.bounds, Touch)) now.Add((a, b));
+                    if (Overlap(bounds[i], bounds[j], Touch)) now.Add((live[i], live[j]));
                 }
             }
             foreach (var pair in now.Where(p => !contacts.Contains(p)).ToList())
