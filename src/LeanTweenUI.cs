@@ -125,6 +125,12 @@ sealed class LeanTweenUI : MonoBehaviour {
 
 	public void						StartTween()
 	{
+		// May run before Awake has cached the RectTransform (a parent's OnEnable with TweenChild), so it is fetched here if missing.
+		if (m_RectTransform == null)
+		{
+			m_RectTransform = GetComponent<RectTransform>();
+		}
+
 		if (m_Move)
 		{
 			// Each channel jumps to its start value before tweening, so a restart always begins
@@ -204,8 +210,7 @@ sealed class LeanTweenUI : MonoBehaviour {
 		if (m_Color)
 		{
 			this.GetComponent<Image>().color = m_ColorEnd;
-			// The color reverse uses the forward ease type.
-			var color = LeanTween.color(m_RectTransform, sourceColor, m_ColorSpeed).setFromColor(m_ColorEnd).setEase(Move_Ease_Type).setDelay(m_ColorDelay);
+			var color = LeanTween.color(m_RectTransform, sourceColor, m_ColorSpeed).setFromColor(m_ColorEnd).setEase(Reverse_Ease_Type).setDelay(m_ColorDelay);
 		}
 	}
 

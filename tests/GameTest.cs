@@ -17,6 +17,7 @@ public abstract class GameTest
     {
         Singleton<PopUpGate>.Instance.Answer(PopUpGate.PopUpResult.Cancel);
         Host.Reset();
+        Host.Platform = RuntimePlatform.LinuxPlayer;
         Host.PersistentDataPath = Path.Combine(Path.GetTempPath(), "frozen-targets-tests", Guid.NewGuid().ToString("N"));
         Scenes.Register();
     }

@@ -173,7 +173,7 @@ public class ItemTests : GameTest
         var tw = go.GetComponent<LeanTweenUI>();
         S(tw, "m_Move", true, "m_MoveEndPos", new Vector2(100, 50), "m_MoveSpeed", 0.4f, "m_Scale", true, "source", Vector3.one,
             "m_ScaleEnd", new Vector3(2, 2, 1), "m_ScaleSpeed", 0.4f, "m_Rotate", true, "m_RotateEndRot", new Vector3(0, 0, 90),
-            "m_RotateSpeed", 0.4f, "m_Color", true, "m_ColorSpeed", 0.4f);
+            "m_RotateSpeed", 0.4f, "m_Color", true, "m_ColorSpeed", 0.4f, "Move_Ease_Type", LeanTweenType.easeOutQuad, "Reverse_Ease_Type", LeanTweenType.easeInQuad);
         tw.TweenOnStart = true;
         var rt = (RectTransform)go.transform;
         var img = go.GetComponent<Image>();
@@ -185,11 +185,25 @@ public class ItemTests : GameTest
         Assert.Equal(90, rt.localEulerAngles.z, 3);
         Assert.Equal(Color.black, img.color);
         tw.ReverseTween();
-        Host.RunSeconds(0.5f);
+        Host.RunSeconds(0.2f);
+        Assert.InRange(img.color.r, 0.2f, 0.3f);
+        Host.RunSeconds(0.3f);
         Assert.Equal(Vector2.zero, rt.anchoredPosition);
         Assert.Equal(Vector3.one, rt.localScale);
         Assert.Equal(0, rt.localEulerAngles.z, 3);
         Assert.Equal(Color.white, img.color);
+
+        var panel = Pf("panel", typeof(RectTransform), typeof(LeanTweenUI));
+        panel.GetComponent<LeanTweenUI>().TweenOnEnable = panel.GetComponent<LeanTweenUI>().TweenChild = true;
+        var kid = Kid(panel, "kid", typeof(Image), typeof(LeanTweenUI));
+        S(kid.GetComponent<LeanTweenUI>(), "m_Move", true, "m_MoveEndPos", new Vector2(10, 5), "m_MoveSpeed", 0.2f, "m_Color", true, "m_ColorSpeed", 0.2f);
+        panel.SetActive(false);
+        var shown = UnityEngine.Object.Instantiate(panel);
+        shown.SetActive(true);
+        Host.RunSeconds(0.3f);
+        Assert.Equal(new Vector2(10, 5), ((RectTransform)shown.transform.GetChild(0)).anchoredPosition);
+        Assert.Equal(Color.black, shown.transform.GetChild(0).GetComponent<Image>().color);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
@@ -207,8 +221,11 @@ public class ItemTests : GameTest
         var sprites = new List<Sprite> { Scenes.Blank(), Scenes.Blank() };
         var rb = Pf("rb", typeof(SpriteRenderer), typeof(RandomBackground));
         S(rb.GetComponent<RandomBackground>(), "ListSprite", sprites, "isRandomOnStart", true);
+        Host.Platform = RuntimePlatform.WindowsPlayer;
         var pl = Pf("pl", typeof(PlattformDisable));
         pl.GetComponent<PlattformDisable>().HideAndroid = true;
+        var shown = UnityEngine.Object.Instantiate(pl);
+        pl.GetComponent<PlattformDisable>().HideWindow = true;
         var st = Pf("st", typeof(StarEffect));
         Kid(st, "star_bar", typeof(Animator));
         st.GetComponent<StarEffect>().Delay = 0.3f;
@@ -222,6 +239,7 @@ public class ItemTests : GameTest
         Assert.All(g[2].GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(("FX", 7), (r.sortingLayerName, r.sortingOrder)));
         Assert.Contains(g[3].GetComponent<SpriteRenderer>().sprite, sprites);
         Assert.False(g[3].GetComponent<RandomBackground>().enabled);
+        Assert.True(shown.activeSelf);
         Assert.False(hidden.activeSelf);
         Host.RunSeconds(0.1f);
         Assert.False(g[0].activeSelf);

@@ -7,11 +7,9 @@ using UnityEngine.UI;
 using Xunit;
 using R = NativeExtensions.PopUp.PopUpGate.PopUpResult;
 
-public class MenuTests : GameTest, System.IDisposable
+public class MenuTests : GameTest
 {
     const string Ok = "Confirm Exit?";
-
-    public void Dispose() { Host.Platform = RuntimePlatform.LinuxPlayer; }
 
     static MainMenu Menu()
     {

@@ -13,7 +13,7 @@ namespace Assets.Scripts.Wind.Mono {
         {
 
             // Deactivates in Awake, so this object's components never reach Start.
-            if (HideAndroid)
+            if (Application.platform == RuntimePlatform.Android ? HideAndroid : Application.platform == RuntimePlatform.IPhonePlayer ? HideIOS : HideWindow)
             {
                 gameObject.SetActive(false);
             }
