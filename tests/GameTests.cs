@@ -166,16 +166,17 @@ public class GameTests : GameTest
         Load("game");
         var p = Scenes.Prefab("turner", typeof(BoxCollider2D), typeof(RotateWhenTap));
         Host.Set(p.GetComponent<RotateWhenTap>(), "_angle", 90f);
+        p.transform.eulerAngles = new Vector3(0, 0, 300);
         var o = Place(p, new Vector3(0, 2)).transform;
         TapAt(o.position);
         Host.RunSeconds(0.24f);
-        Assert.InRange(o.eulerAngles.z, 1, 89);
+        Assert.InRange(o.eulerAngles.z, 301, 359);
         TapAt(o.position);
         Host.RunSeconds(0.3f);
-        Assert.Equal(90, o.eulerAngles.z, 1);
+        Assert.Equal(30, o.eulerAngles.z, 1);
         TapAt(o.position);
         Host.RunSeconds(0.6f);
-        Assert.Equal(180, o.eulerAngles.z, 1);
+        Assert.Equal(120, o.eulerAngles.z, 1);
         Assert.Empty(Live("rocket"));
     }
 

@@ -5,6 +5,8 @@ using Assets.Scripts.Wind.Audio;
 using Assets.Scripts.Wind.Mono;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -134,6 +136,17 @@ public class ItemTests : GameTest
         Assert.Equal(180, gate.transform.eulerAngles.z, 3);
         Assert.Same(gate.GetComponent<Gate>(), GameManager.Instance.GetGateOutput(1));
         Assert.Same(slot.transform, h.transform.parent);
+        var floor = Pf("floor", typeof(BoxCollider2D));
+        var wall = Pf("wall", typeof(BoxCollider2D));
+        floor.tag = wall.tag = "Pattern";
+        floor.GetComponent<BoxCollider2D>().size = new Vector2(3, 0.3f);
+        wall.GetComponent<BoxCollider2D>().size = new Vector2(2.4f, 0.3f);
+        wall.transform.eulerAngles = new Vector3(0, 0, 90);
+        Place(floor, V(-2.2f, -1.8f));
+        Place(wall, V(-0.8f, 0.6f));
+        gate = drag(V(-2.5f, -0.4f));
+        Assert.True(Vector3.Distance(V(-2.5f, -1.45f), gate.transform.position) < 0.01f);
+        Assert.Equal(0, gate.transform.eulerAngles.z, 3);
         Assert.True(drag(V(-7, 4)) == null);
         Assert.Empty(Host.Errors);
     }
@@ -150,12 +163,19 @@ public class ItemTests : GameTest
     [Fact]
     public void RopeHoldsItsItemUntilBrokenOrHitWhenBreakable()
     {
-        Load("game");
-        var r = Place(Rope(false), V(5, 3));
-        var item = r.transform.Find("item");
+        SceneManager.LoadScene("game");
+        var rope = Rope(false);
+        rope.transform.SetParent(GameManager.Instance.Maps[0].transform);
+        rope.transform.position = V(5, 3);
+        var link = Kid(rope, "link", typeof(BoxCollider2D), typeof(Sprite2DTapEvent));
+        link.transform.localPosition = V(0, 1.5f);
+        var cut = new UnityEvent();
+        cut.AddListener(rope.GetComponent<Rope2D>().BreakChain);
+        S(link.GetComponent<Sprite2DTapEvent>(), "_onTap", cut);
         Host.RunFrames(10);
+        var item = GameManager.Instance.CurrentMap.transform.Find("rope/item");
         Assert.Equal(V(5, 3), item.position);
-        r.GetComponent<Rope2D>().BreakChain();
+        TapAt(V(5, 4.5f));
         Host.RunFrames(10);
         Assert.True(item.position.y < 2.9f);
 

@@ -29,13 +29,25 @@ public class LeanTween : MonoBehaviour
     public static LTDescr rotateLocal(GameObject gameObject, Vector3 to, float time)
     {
         Transform tr = gameObject.transform;
-        return Vector(gameObject, () => tr.localEulerAngles, v => tr.localRotation = Quaternion.Euler(v), to, time);
+        return Vector(gameObject, () => tr.localEulerAngles, v => tr.localRotation = Quaternion.Euler(v), to, time, true);
     }
 
-    static LTDescr Vector(Object target, System.Func<Vector3> get, System.Action<Vector3> set, Vector3 to, float time)
+    /// <summary>With angles, each end angle is first moved to the equivalent nearest its start, so every axis turns the short way.</summary>
+    static LTDescr Vector(Object target, System.Func<Vector3> get, System.Action<Vector3> set, Vector3 to, float time, bool angles = false)
     {
         Vector3 from = Vector3.zero;
-        return Add(new LTDescr(target, time, () => from = get(), t => set(Lerp(from, to, t))));
+        return Add(new LTDescr(target, time,
+            () =>
+            {
+                from = get();
+                if (angles) to = new Vector3(Nearest(from.x, to.x), Nearest(from.y, to.y), Nearest(from.z, to.z));
+            },
+            t => set(Lerp(from, to, t))));
+    }
+
+    static float Nearest(float from, float to)
+    {
+        return from + Mathf.NormalizeAngle(to - from + 180f) - 180f;
     }
 
     public static LTDescr rotateZ(GameObject gameObject, float to, float time)
@@ -43,7 +55,11 @@ public class LeanTween : MonoBehaviour
         Transform tr = gameObject.transform;
         float from = 0f;
         return Add(new LTDescr(gameObject, time,
-            () => from = tr.eulerAngles.z,
+            () =>
+            {
+                from = tr.eulerAngles.z;
+                to = Nearest(from, to);
+            },
             t =>
             {
                 Vector3 e = tr.eulerAngles;

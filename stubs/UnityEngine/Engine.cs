@@ -277,6 +277,7 @@ namespace UnityEngine
         private static object Remap(object value, Dictionary<Object, Object> map)
         {
             if (value is Object o && map.TryGetValue(o, out var mapped)) return mapped;
+            if (value is Events.UnityEvent e) return e.Copy(map);
             if (value is Array array && typeof(Object).IsAssignableFrom(array.GetType().GetElementType()))
             {
                 var copy = (Array)array.Clone();

@@ -15,6 +15,19 @@ namespace UnityEngine.Events
         {
             foreach (var call in _calls.ToArray()) call();
         }
+
+        /// <summary>The copy an Instantiate makes: a listener on an object inside the copied hierarchy calls that object's copy.</summary>
+        internal UnityEvent Copy(Dictionary<Object, Object> map)
+        {
+            var copy = (UnityEvent)System.Activator.CreateInstance(GetType());
+            foreach (var call in _calls)
+            {
+                copy._calls.Add(call.Target is Object target && map.TryGetValue(target, out var to)
+                    ? (UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), to, call.Method)
+                    : call);
+            }
+            return copy;
+        }
     }
 }
 

@@ -30,14 +30,10 @@ namespace Assets.Scripts.Wind.Utils
         public static Vector3 GetClosetPointToGOwithBoxCollider(Vector3 point, GameObject go)
         {
             var box = go.GetComponent<BoxCollider2D>();
-            var scale = go.transform.lossyScale;
-            var center = go.transform.position + new Vector3(box.offset.x * scale.x, box.offset.y * scale.y);
-            var halfX = Mathf.Abs(box.size.x * scale.x) / 2;
-            var halfY = Mathf.Abs(box.size.y * scale.y) / 2;
-
-            return new Vector3(Mathf.Clamp(point.x, center.x - halfX, center.x + halfX),
-                               Mathf.Clamp(point.y, center.y - halfY, center.y + halfY),
-                               point.z);
+            var local = go.transform.InverseTransformPoint(point);
+            var min = box.offset - box.size / 2;
+            var max = box.offset + box.size / 2;
+            return go.transform.TransformPoint(new Vector3(Mathf.Clamp(local.x, min.x, max.x), Mathf.Clamp(local.y, min.y, max.y), local.z));
         }
 
         public static Vector2 GetClosestPointOnLineSegment(Vector2 a, Vector2 b, Vector2 point)
