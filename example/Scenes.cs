@@ -134,7 +134,7 @@ public static class Scenes
         var game = Make("GameManager", null, typeof(GameManager)).GetComponent<GameManager>();
         var map = Map();
         game.Maps = new[] { map, map, map };
-        game.ShootForce = 60;
+        game.ShootForce = 1200;
         game.NumRocket = 3;
         game.WinPanel = Make("WinPanel", null);
         game.WinPanel.SetActive(false);

@@ -96,7 +96,9 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
 
         _rocket = go.GetComponent<Rocket>();
         _rocket.Shoot();
-        _rocket.AddConstanstForce(MathUtils.GetForce(angle, ShootForce), false);
+        var body = go.GetComponent<Rigidbody2D>();
+        body.velocity = Vector2.zero;
+        body.AddForce(MathUtils.GetForce(angle, ShootForce));
     }
 
     bool _isRocketFlying()

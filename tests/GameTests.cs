@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts;
+using Assets.Scripts.Wind.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +10,7 @@ public class GameTests : GameTest
     static GameManager G { get { return GameManager.Instance; } }
     static Target T { get { return G.CurrentMap.GetComponentInChildren<Target>(); } }
     static readonly Vector3 Up = new Vector3(-3, 2);
+    static readonly Vector3 Aim = new Vector3(-1, 1.4f);
 
     static List<GameObject> Live(string name)
     {
@@ -22,6 +24,7 @@ public class GameTests : GameTest
     }
 
     static Vector2 Force(Rocket r) { return r.GetComponent<ConstantForce2D>().force; }
+    static Vector2 Speed(Rocket r) { return r.GetComponent<Rigidbody2D>().velocity; }
 
     static void Near(Vector2 expected, Vector2 actual)
     {
@@ -44,23 +47,35 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void TapFiresRocketWithTrailThatSteersAndReturnsToPoolWithItsDots()
+    public void TapFiresRocketWithTrailThatSteersAndReturnsToPoolWithItsDotsThenAMissLeavesTheWorldAndLoses()
     {
         Load("game");
-        var r = Fire(Up);
+        G.NumRocket = 2;
+        var r = Fire(Aim);
         Assert.Equal(new Vector3(-3, 0), r.transform.position);
-        Near(new Vector2(0, 60), Force(r));
-        Host.RunSeconds(0.6f);
+        Near(((Vector2)(Aim - r.transform.position)).normalized * 24, Speed(r));
+        Host.RunSeconds(0.5f);
+        Assert.InRange(r.transform.eulerAngles.z - MathUtils.GetAngleFromVector(Speed(r)), -1, 1);
         var dots = Live("dot");
         Assert.True(dots.Count > 2);
-        Assert.All(dots, d => Assert.Equal(-3, d.transform.position.x, 2));
-        TapAt(new Vector3(-3.5f, -2));
-        Near(((Vector2)(new Vector3(-3.5f, -2) - r.transform.position)).normalized * 60, Force(r));
+        Assert.Equal(dots.OrderBy(d => d.transform.position.x), dots);
+        TapAt(new Vector3(9, 7));
+        Near(((Vector2)(new Vector3(9, 7) - r.transform.position)).normalized * 60, Force(r));
         Assert.Single(Live("rocket"));
         Host.RunSeconds(20);
         Assert.False(r.gameObject.activeSelf);
         Assert.All(dots, d => Assert.False(d.activeSelf));
         Assert.Empty(Live("dot"));
+
+        Assert.Same(r, Fire(Up));
+        Near(new Vector2(0, 24), Speed(r));
+        Until(() => !r.gameObject.activeSelf);
+        Assert.InRange(r.transform.position.y, 8, 9);
+        Assert.Empty(Live("dot"));
+        Host.RunSeconds(2.96f);
+        Assert.False(G.LosePanel.activeSelf);
+        Host.RunSeconds(0.06f);
+        Assert.True(G.LosePanel.activeSelf);
         Assert.Empty(Host.Errors);
     }
 
@@ -181,25 +196,25 @@ public class GameTests : GameTest
     }
 
     [Fact]
-    public void RocketSteersOnceOnlyAfterHalfSecondAndLivesTwoSecondsMorePerForce()
+    public void RocketSteersOnceOnlyAfterHalfSecondAndLivesTwoSecondsMorePerSteer()
     {
         Load("game");
-        var r = Fire(Up);
+        var r = Fire(Aim);
         Host.RunSeconds(0.2f);
         TapAt(new Vector3(3.5f, -2));
-        Near(new Vector2(0, 60), Force(r));
+        Near(Vector2.zero, Force(r));
         Assert.Single(Live("rocket"));
-        Host.RunSeconds(0.4f);
-        TapAt(new Vector3(-3.5f, -2));
+        Host.RunSeconds(0.3f);
+        TapAt(new Vector3(9, 7));
         var steered = Force(r);
-        Assert.True(steered.y < -50);
+        Assert.True(steered.x > 30);
         Host.RunSeconds(0.5f);
         TapAt(new Vector3(3.5f, -2));
         Near(steered, Force(r));
         Assert.Single(Live("rocket"));
-        Host.RunSeconds(17.7f);
+        Host.RunSeconds(15.9f);
         Assert.True(r.gameObject.activeSelf);
-        Host.RunSeconds(0.3f);
+        Host.RunSeconds(0.1f);
         Assert.False(r.gameObject.activeSelf);
     }
 
@@ -243,7 +258,7 @@ public class GameTests : GameTest
         var a = Place(Launcher(90), at - new Vector3(0.3f, 0));
         Host.RunFrames(2);
         Assert.True(a);
-        Assert.Equal(at, r.transform.position);
+        Near(Vector2.zero, Force(r));
 
         Host.RunSeconds(0.2f);
         var b = Place(Launcher(0), new Vector3(-3, 2));
@@ -252,6 +267,6 @@ public class GameTests : GameTest
         Host.RunSeconds(0.5f);
         Assert.True(b);
         Assert.True(r.transform.position.y < 2);
-        Near(new Vector2(0, 60), Force(r));
+        Near(Vector2.zero, Force(r));
     }
 }

@@ -102,8 +102,7 @@ public class ItemTests : GameTest
         for (var i = 0; i < 30 && rk.transform.position.y > -1; i++) Host.Frame();
         Assert.True(Vector3.Distance(rk.transform.position, b.transform.position) < 1);
         Host.RunSeconds(0.25f);
-        Assert.True((rk.GetComponent<ConstantForce2D>().force - new Vector2(60, 0)).magnitude < 0.01f);
-        Assert.True(rk.GetComponent<Rigidbody2D>().velocity.x > 0);
+        Assert.InRange(rk.GetComponent<Rigidbody2D>().velocity.x, 23, 24);
 
         var t = Mover(V(-4.6f, 2), V(5, 0));
         Host.RunSeconds(0.2f);

@@ -160,6 +160,8 @@ public class MenuTests : GameTest
         var u = AudioManager.Instance.PlayAudio(Scenes.Clip("u"), true, true);
         Assert.Equal(0f, sounds[s].GetComponent<AudioSource>().volume);
         Assert.Equal(0.4f, sounds[u].GetComponent<AudioSource>().volume);
+        Assert.Equal(0, AudioManager.Instance.PlayAudio(null, false, false));
+        Assert.Equal(2, sounds.Count);
         Assert.Empty(Host.Errors);
     }
 

@@ -15,6 +15,8 @@ namespace Assets.Scripts.Wind.Audio
 
         public int PlayAudio(AudioClip clip, bool isLoop, bool isMusic)
         {
+            if (clip == null) return 0;
+
             var sound = ObjectPool.current.GetObject(_soundPrefab).GetComponent<AudioMono>();
             _sounds.Remove(sound.Id);
             sound.Id = ++_lastId;
