@@ -150,17 +150,14 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
         _flyingRockets.Remove(rocketId);
         if (!_isRocketFlying())
         {
-            _isCheckFinish = true;
-            _checkFinishTime = Time.time + 3f;
+            AddMoreTimeForCheckFinish(3f);
         }
     }
 
     public void AddMoreTimeForCheckFinish(float time)
     {
-        if (_isCheckFinish)
-        {
-            _checkFinishTime = Mathf.Max(_checkFinishTime, Time.time + time);
-        }
+        _checkFinishTime = _isCheckFinish ? Mathf.Max(_checkFinishTime, Time.time + time) : Time.time + time;
+        _isCheckFinish = true;
     }
 
     public void OnShootedTarget()

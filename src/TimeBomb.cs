@@ -39,16 +39,14 @@ sealed class TimeBomb : NormalBomb {
 
 	void StartBomb(){
 	 audioIndex  = AudioManager.Instance.PlayAudio (timerSound, true, false);
-		// The stored time is divided by 60 and the display multiplies back by 60, so the default 6
-		// lasts 0.1 s and counts down from 6.
-		endTime = Time.time + timeToBomb / maxLenghtNumbber;
+		endTime = Time.time + timeToBomb;
 		timerText.gameObject.SetActive (true);
 
 		timerText.SetText (endTime.ToString ());
 		isHaveBehavior = true;
 
 		// Extends the end check by the countdown length plus one second.
-		GameManager.Instance.AddMoreTimeForCheckFinish (timeToBomb / maxLenghtNumbber+1);
+		GameManager.Instance.AddMoreTimeForCheckFinish (timeToBomb+1);
 
 	}
 
@@ -62,7 +60,7 @@ sealed class TimeBomb : NormalBomb {
 		if (endTime > Time.time) {
 			
 			// Ceiling keeps the count from showing 0 until the countdown has ended.
-			int number = Mathf.CeilToInt ((endTime - Time.time) * maxLenghtNumbber);
+			int number = Mathf.CeilToInt (endTime - Time.time);
 
 
 

@@ -63,13 +63,16 @@ public class ItemTests : GameTest
         var tb = b.GetComponent<TimeBomb>();
         var text = b.transform.Find("text");
         var digits = new List<int>();
+        GameManager.Instance.NumRocket = 1;
         TapAt(V(-3, 2));
-        for (var i = 0; i < 40 && !Host.Get<bool>(tb, "tacDungDaCham"); i++)
+        for (var i = 0; i < 400 && !Host.Get<bool>(tb, "tacDungDaCham"); i++)
         {
             Host.Frame();
             if (text.gameObject.activeSelf) digits.Add(Array.IndexOf(sp, text.GetChild(0).GetComponent<SpriteRenderer>().sprite));
         }
-        Assert.Equal(new[] { 5, 4, 3 }, digits.Skip(1).Take(3));
+        Assert.Equal(new[] { 6, 5, 4, 3, 2, 1 }, digits.Distinct());
+        Assert.InRange(digits.Count, 295, 305);
+        Assert.False(GameManager.Instance.LosePanel.activeSelf);
         var loop = Host.Get<Dictionary<int, AudioMono>>(AudioManager.Instance, "_sounds")[Host.Get<int>(tb, "audioIndex")];
         Host.RunSeconds(0.36f);
         Assert.False(loop.gameObject.activeSelf || loop.GetComponent<AudioSource>().isPlaying);

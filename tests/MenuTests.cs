@@ -144,6 +144,26 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void WithoutConfirmExitQuitsOnceTheRatePromptIsAnsweredAndRateOffNeverPrompts()
+    {
+        PlayerPrefs.SetInt("RateNumber", 2);
+        Menu();
+        var rate = Object.FindObjectOfType<RateMyApp>();
+        rate.PopUpConfirmOnExit = false;
+        Esc();
+        Assert.Equal(GameSetting.StoreAppUrl, PopUp.Url);
+        Assert.False(Host.QuitCalled);
+        PopUp.Answer(R.Cancel);
+        Assert.True(Host.QuitCalled);
+        Host.QuitCalled = false;
+        rate.PopUpRateOnExit = false;
+        for (var i = 0; i < 3; i++) Esc();
+        Assert.Equal(0, Exits());
+        Assert.False(PopUp.IsShowing);
+        Assert.True(Host.QuitCalled);
+    }
+
+    [Fact]
     public void MutedSoundPlaysSilentWhileUnmutedMusicPlays()
     {
         Menu();

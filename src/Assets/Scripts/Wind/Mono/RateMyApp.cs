@@ -61,11 +61,12 @@ namespace Assets.Scripts.Wind.Mono
         #region COUNT PLAY TIME
 
         /// <summary>
-        /// Called on every exit attempt; stops counting for good once the rated flag is stored.
+        /// Called on every exit attempt; counts only with PopUpRateOnExit set, and stops for good
+        /// once the rated flag is stored.
         /// </summary>
         void CountPlayTime()
         {
-            if (PlayerPrefs.GetInt(IsAppRated, 0) == 1)
+            if (!PopUpRateOnExit || PlayerPrefs.GetInt(IsAppRated, 0) == 1)
                 return;
             NumberOfPlay++;
             PlayerPrefs.SetInt(NumberPlayKey, NumberOfPlay);
@@ -105,6 +106,7 @@ namespace Assets.Scripts.Wind.Mono
 
         public void ProcessExitApp()
         {
+            IsPopUpLater = false;
             // Counts the attempt even when the confirm popup is then declined.
             CountPlayTime();
             if (PopUpConfirmOnExit)
@@ -112,7 +114,9 @@ namespace Assets.Scripts.Wind.Mono
                 ExitConfirm();
                 return;
             }
-            ExitApp();
+            // A rate prompt raised by this exit quits once it is answered.
+            if (!IsPopUpLater)
+                ExitApp();
         }
 
         #endregion
@@ -124,11 +128,13 @@ namespace Assets.Scripts.Wind.Mono
             {
                 Debug.Log("OnRated");
                 SaveIsRating();
-                // Only a prompt raised by the exit counter quits after rating; GotoRate clears
-                // this flag.
+                // Only a prompt raised by the exit counter quits after rating; GotoRate and each
+                // exit attempt clear this flag.
                 if (IsPopUpLater)
                     ExitApp();
             }
+            else if (IsPopUpLater && !PopUpConfirmOnExit)
+                ExitApp();
         }
 
         public void onExitPopUpCallBack(PopUpGate.PopUpResult result)
