@@ -43,7 +43,7 @@ public class GameManager : MonoBehaviourSingleton<GameManager>
             _checkFinish();
         }
 
-        if (!_isOver && Input.touchCount == 1)
+        if (!_isOver && Input.touchCount == 1 && Input.GetTouch(0).phase == TouchPhase.Began)
         {
             _onTap(Input.GetTouch(0).position);
         }

@@ -142,12 +142,13 @@ public class Gate : MonoBehaviour
         rocket.transform.position = targetPosition;
         output = output_speed;
         IsGateOpen = false;
-		StartCoroutine(ResumeRocket());
+		StartCoroutine(ResumeRocket(this.rocket, output));
     }
 
 
 
-    IEnumerator                             ResumeRocket()
+    // Each rocket sent out is resumed with its own motion, even when another passes within the 0.2 seconds.
+    IEnumerator                             ResumeRocket(Rocket rocket, Vector2 output)
     {
         yield return new WaitForSeconds(0.2f);
 
@@ -157,11 +158,11 @@ public class Gate : MonoBehaviour
             {
                 // Velocity is cleared first so only the new constant force drives the rocket.
                 rocket.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
-                rocket.GetComponent<ConstantForce2D>().force = this.output;
+                rocket.GetComponent<ConstantForce2D>().force = output;
             }
             else
             {
-                rocket.GetComponent<Rigidbody2D>().velocity = this.output;
+                rocket.GetComponent<Rigidbody2D>().velocity = output;
             }
             rocket.Pause(false);
             rocket = null;

@@ -90,6 +90,12 @@ sealed class LeanTweenUI : MonoBehaviour {
 	/// </summary>
 	public void						Reset ()
 	{
+		// May run before Awake has cached the RectTransform (an inactive child of a TweenChild parent), so it is fetched here if missing.
+		if (m_RectTransform == null)
+		{
+			m_RectTransform = GetComponent<RectTransform>();
+		}
+
 		if (m_Move)
 		{
 			m_RectTransform.anchoredPosition = Source;

@@ -34,9 +34,9 @@ public class Rope2D : MonoBehaviour
             _objectChain = transform.FindChild("item").gameObject;
         }
 
-        if (_objectChain && _breakWhenCollisiionItem)
+        if (_objectChain && _breakWhenCollisiionItem && !_objectChain.GetComponent<BreakableItem>())
         {
-            // With the flag set, each enable adds a BreakableItem to the chain object.
+            // With the flag set, the first enable adds a BreakableItem to the chain object.
             var breakable = _objectChain.AddComponent<BreakableItem>();           
         }
     }

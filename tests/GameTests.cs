@@ -216,6 +216,10 @@ public class GameTests : GameTest
         Assert.True(r.gameObject.activeSelf);
         Host.RunSeconds(0.1f);
         Assert.False(r.gameObject.activeSelf);
+
+        Host.Tap(Camera.main.WorldToScreenPoint(Aim), 30);
+        Host.RunFrames(30);
+        Near(Vector2.zero, Force(Live("rocket").Single().GetComponent<Rocket>()));
     }
 
     [Fact]

@@ -225,6 +225,12 @@ public class ItemTests : GameTest
         Host.RunSeconds(0.3f);
         Assert.Equal(new Vector2(10, 5), ((RectTransform)shown.transform.GetChild(0)).anchoredPosition);
         Assert.Equal(Color.black, shown.transform.GetChild(0).GetComponent<Image>().color);
+        var asleep = Scenes.Make("asleep", shown.transform);
+        asleep.SetActive(false);
+        S(asleep.AddComponent<LeanTweenUI>(), "m_Move", true, "Source", Vector2.one);
+        shown.GetComponent<LeanTweenUI>().Reset();
+        Assert.Equal(Vector2.zero, ((RectTransform)shown.transform.GetChild(0)).anchoredPosition);
+        Assert.Equal(Vector2.one, ((RectTransform)asleep.transform).anchoredPosition);
         Assert.Empty(Host.Errors);
     }
 

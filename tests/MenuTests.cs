@@ -3,6 +3,7 @@ using Assets.Scripts;
 using Assets.Scripts.Wind.Audio;
 using Assets.Scripts.Wind.Mono;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
 using R = NativeExtensions.PopUp.PopUpGate.PopUpResult;
@@ -59,7 +60,11 @@ public class MenuTests : GameTest
         Host.Frame();
         TapAt(new Vector3(3, 2));
         Assert.True(m.IsMainPanelActive());
-        TapAt(Vector3.zero);
+        var taps = 0;
+        Host.Get<UnityEvent>(Object.FindObjectOfType<Sprite2DTapEvent>(), "_onTap").AddListener(() => taps++);
+        Host.Tap(Camera.main.WorldToScreenPoint(Vector3.zero), 5);
+        Host.RunFrames(5);
+        Assert.Equal(1, taps);
         Assert.False(m.IsMainPanelActive());
         Host.RunSeconds(1.3f);
         Assert.True(m.MapPanel.activeSelf);
@@ -183,6 +188,22 @@ public class MenuTests : GameTest
         Assert.Equal(0, AudioManager.Instance.PlayAudio(null, false, false));
         Assert.Equal(2, sounds.Count);
         Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void SoundStoppedBeforeItsEndLeavesTheNextSoundInItsSlotPlaying()
+    {
+        Load("game");
+        var am = AudioManager.Instance;
+        var sounds = Host.Get<Dictionary<int, AudioMono>>(am, "_sounds");
+        var slot = sounds[am.PlayOnlyOneSound(Scenes.Clip("a"))];
+        Host.Frame();
+        am.PlayOnlyOneSound(Scenes.Clip("b"));
+        Host.RunSeconds(0.45f);
+        Assert.False(slot.gameObject.activeSelf);
+        Assert.Same(slot, sounds[am.PlayAudio(new AudioClip("c", 2), false, false)]);
+        Host.RunSeconds(0.5f);
+        Assert.True(slot.gameObject.activeSelf && slot.GetComponent<AudioSource>().isPlaying);
     }
 
     [Fact]

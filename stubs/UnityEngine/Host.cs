@@ -26,6 +26,7 @@ namespace UnityEngine
             Engine.Reset();
             PlayerPrefs.values.Clear();
             Input.pendingTouches.Clear();
+            Input.touches.Clear();
             Input.pendingKeys.Clear();
             OpenedUrls.Clear();
             QuitCalled = false;
@@ -52,8 +53,8 @@ namespace UnityEngine
             Screen.height = height;
         }
 
-        /// <summary>One touch at that screen pixel during the next frame.</summary>
-        public static void Tap(Vector2 screenPosition) { Input.pendingTouches.Add(new Touch { position = screenPosition }); }
+        /// <summary>One touch at that screen pixel from the next frame on, held down for that many frames.</summary>
+        public static void Tap(Vector2 screenPosition, int frames = 1) { Input.pendingTouches.Add(new Touch { position = screenPosition, frames = frames }); }
 
         public static void PressKey(KeyCode key) { Input.pendingKeys.Add(key); }
 

@@ -218,6 +218,8 @@ namespace UnityEngine
             Engine.invokes.Add(new Engine.PendingInvoke { owner = this, method = methodName, due = Time.time + time });
         }
 
+        public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
+
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             var co = new Coroutine { owner = this, routine = routine };

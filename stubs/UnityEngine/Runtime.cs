@@ -24,25 +24,33 @@ namespace UnityEngine
         Escape = 27,
     }
 
+    public enum TouchPhase
+    {
+        Began,
+        Stationary,
+    }
+
     public struct Touch
     {
         public Vector2 position { get; internal set; }
+        public TouchPhase phase { get; internal set; }
+        internal int frames;
     }
 
     public class Input
     {
         internal static readonly List<Touch> pendingTouches = new List<Touch>();
         internal static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
-        private static readonly List<Touch> _touches = new List<Touch>();
+        internal static readonly List<Touch> touches = new List<Touch>();
         private static readonly HashSet<KeyCode> _keys = new HashSet<KeyCode>();
 
-        public static int touchCount { get { return _touches.Count; } }
-        public static Touch GetTouch(int index) { return _touches[index]; }
+        public static int touchCount { get { return touches.Count; } }
+        public static Touch GetTouch(int index) { return touches[index]; }
         public static bool GetKeyDown(KeyCode key) { return _keys.Contains(key); }
 
         internal static void BeginFrame()
         {
-            _touches.AddRange(pendingTouches);
+            touches.AddRange(pendingTouches);
             _keys.UnionWith(pendingKeys);
             pendingTouches.Clear();
             pendingKeys.Clear();
@@ -50,7 +58,9 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            _touches.Clear();
+            // A held touch stays down, Stationary, for the rest of its frames.
+            touches.RemoveAll(t => t.frames <= 1);
+            for (var i = 0; i < touches.Count; i++) touches[i] = new Touch { position = touches[i].position, phase = TouchPhase.Stationary, frames = touches[i].frames - 1 };
             _keys.Clear();
         }
     }

@@ -134,8 +134,8 @@ namespace Assets.Scripts
         {
             if (!MainPanel.activeSelf) return;
 
-            // Only a single touch triggers sprite tap events; multi-touch is ignored.
-            if (Input.touchCount == 1)
+            // Only a single touch triggers sprite tap events, once as it begins; multi-touch is ignored.
+            if (Input.touchCount == 1 && Input.GetTouch(0).phase == TouchPhase.Began)
             {
                 TapPlayGame(Input.GetTouch(0).position);
             }

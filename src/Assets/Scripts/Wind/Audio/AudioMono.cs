@@ -66,6 +66,8 @@ namespace Assets.Scripts.Wind.Audio
 		{
 			_IsPlay = false;
 			Source.loop = false;
+			// The fade pools the object, so a one-off clip's pending pool call is dropped.
+			CancelInvoke("NR_Pool");
 			// The flag drops at once, so Pause and Replay do nothing while the fade runs.
 			StartCoroutine(FadeVolume());
 		}
