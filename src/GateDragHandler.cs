@@ -96,7 +96,7 @@ public class GateDragHandler : MonoBehaviour, IBeginDragHandler, IDragHandler, I
 			// Offsets the gate half the collider height plus 0.2 to the side nearest the pointer.
 			Vector2 offsetOfMouse = 	MathUtils.GetForce (angle + 90 , bCollider2D.size.y / 2f + 0.2f);
 			if (Vector3.Distance (currentMouse, offsetOfMouse + closest) < Vector3.Distance (currentMouse, closest - offsetOfMouse)) {
-				closest += (Vector2)offsetOfMouse;
+				closest += offsetOfMouse;
 			} else {
 				closest -= offsetOfMouse;
 				// On the opposite side the gate is rotated 180 degrees so it faces away from the

@@ -142,25 +142,25 @@ sealed class LeanTweenUI : MonoBehaviour {
 			// Each channel jumps to its start value before tweening, so a restart always begins
 			// from the same pose.
 			m_RectTransform.anchoredPosition = Source;
-			var move = LeanTween.move(gameObject.GetComponent<RectTransform>(), m_MoveEndPos, m_MoveSpeed).setDelay(m_MoveDelay).setEase(Move_Ease_Type);
+			LeanTween.move(gameObject.GetComponent<RectTransform>(), m_MoveEndPos, m_MoveSpeed).setDelay(m_MoveDelay).setEase(Move_Ease_Type);
 		}
 
 		if (m_Scale)
 		{
 			gameObject.transform.localScale = source;
-			var scale = LeanTween.scale(gameObject, m_ScaleEnd, m_ScaleSpeed).setDelay(m_ScaleDelay).setEase(Move_Ease_Type);
+			LeanTween.scale(gameObject, m_ScaleEnd, m_ScaleSpeed).setDelay(m_ScaleDelay).setEase(Move_Ease_Type);
 		}
 
 		if (m_Rotate)
 		{
 			gameObject.transform.localRotation = Quaternion.Euler(eulerSource);
-			var rotate = LeanTween.rotateLocal(gameObject, m_RotateEndRot, m_RotateSpeed).setDelay(m_RotateDelay).setEase(Move_Ease_Type);
+			LeanTween.rotateLocal(gameObject, m_RotateEndRot, m_RotateSpeed).setDelay(m_RotateDelay).setEase(Move_Ease_Type);
 		}
 
 		if (m_Color)
 		{
 			this.GetComponent<Image>().color = sourceColor;
-			var color = LeanTween.color(m_RectTransform, m_ColorEnd, m_ColorSpeed).setFromColor(sourceColor).setEase(Move_Ease_Type).setDelay(m_ColorDelay);
+			LeanTween.color(m_RectTransform, m_ColorEnd, m_ColorSpeed).setFromColor(sourceColor).setEase(Move_Ease_Type).setDelay(m_ColorDelay);
 		}
 
 		if (TweenChild)
@@ -195,28 +195,28 @@ sealed class LeanTweenUI : MonoBehaviour {
 		{
 			// Plays from the end pose back to the start pose with the reverse ease.
 			m_RectTransform.anchoredPosition = m_MoveEndPos;
-			var move = LeanTween.move(gameObject.GetComponent<RectTransform>(), Source, m_MoveSpeed).setDelay(m_MoveDelay).setEase(Reverse_Ease_Type);
+			LeanTween.move(gameObject.GetComponent<RectTransform>(), Source, m_MoveSpeed).setDelay(m_MoveDelay).setEase(Reverse_Ease_Type);
 		}
 
 		//Scale
 		if (m_Scale)
 		{
 			gameObject.transform.localScale = m_ScaleEnd;
-			var scale = LeanTween.scale(gameObject, source, m_ScaleSpeed).setDelay(m_ScaleDelay).setEase(Reverse_Ease_Type);
+			LeanTween.scale(gameObject, source, m_ScaleSpeed).setDelay(m_ScaleDelay).setEase(Reverse_Ease_Type);
 		}
 
 		//Rotate
 		if (m_Rotate)
 		{
 			gameObject.transform.localRotation = Quaternion.Euler(m_RotateEndRot);
-			var rotate = LeanTween.rotateLocal(gameObject, eulerSource, m_RotateSpeed).setDelay(m_RotateDelay).setEase(Reverse_Ease_Type);
+			LeanTween.rotateLocal(gameObject, eulerSource, m_RotateSpeed).setDelay(m_RotateDelay).setEase(Reverse_Ease_Type);
 		}
 
 		//Color
 		if (m_Color)
 		{
 			this.GetComponent<Image>().color = m_ColorEnd;
-			var color = LeanTween.color(m_RectTransform, sourceColor, m_ColorSpeed).setFromColor(m_ColorEnd).setEase(Reverse_Ease_Type).setDelay(m_ColorDelay);
+			LeanTween.color(m_RectTransform, sourceColor, m_ColorSpeed).setFromColor(m_ColorEnd).setEase(Reverse_Ease_Type).setDelay(m_ColorDelay);
 		}
 	}
 

@@ -90,7 +90,7 @@ internal class NormalBomb : MonoBehaviour
             }
         }
 
-        var audi = AudioManager.Instance.PlayAudio(_audio, false, false);
+        AudioManager.Instance.PlayAudio(_audio, false, false);
 
         UIManager.Instance.ShakeCamera();
 
@@ -117,7 +117,7 @@ internal class NormalBomb : MonoBehaviour
             AudioManager.Instance.StopAudioLoop(audioIndex);
         }
 
-        var obj = GameManager.Instance.CreateItem(_particulePrf, this.transform.position, false);
+        GameManager.Instance.CreateItem(_particulePrf, this.transform.position, false);
         StartCoroutine(NR_Explosion());
     }
 }

@@ -348,8 +348,8 @@ sealed internal class Rocket : MonoBehaviour // Use for controller: Create path,
         isBombed = true;
         _allowDraw = false;
 
-        var effect = MonoBehaviourSingleton<GameManager>.Instance.CreateItem(_effectBomb, transform.position, false);
-		var id = 	AudioManager.Instance.PlayAudio(_bombAudio, false, false);
+        MonoBehaviourSingleton<GameManager>.Instance.CreateItem(_effectBomb, transform.position, false);
+		AudioManager.Instance.PlayAudio(_bombAudio, false, false);
         _restoreEffect();
         _spriteRenderer.enabled = false;
         // Pools the rocket 0.1 s after the explosion instead of immediately.

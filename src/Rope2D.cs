@@ -37,7 +37,7 @@ public class Rope2D : MonoBehaviour
         if (_objectChain && _breakWhenCollisiionItem && !_objectChain.GetComponent<BreakableItem>())
         {
             // With the flag set, the first enable adds a BreakableItem to the chain object.
-            var breakable = _objectChain.AddComponent<BreakableItem>();           
+            _objectChain.AddComponent<BreakableItem>();           
         }
     }
 

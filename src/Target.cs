@@ -72,7 +72,7 @@ sealed class Target : MonoBehaviour {
 			isFrost = false;
 			SetFrost (isFrost);
 
-			GameObject item = GameManager.Instance.CreateItem (itemObj, transform.position, false);
+			GameManager.Instance.CreateItem (itemObj, transform.position, false);
 
 			// Gives an index in 0..Length-1; with no clips it is -1 and the range check skips
 			// playback.
@@ -80,7 +80,7 @@ sealed class Target : MonoBehaviour {
 
 			if (index >= 0 && index < clips.Length) {
 				
-			int stt =	AudioManager.Instance.PlayOnlyOneSound (clips [index]);
+			AudioManager.Instance.PlayOnlyOneSound (clips [index]);
 			}
 
 			GameManager.Instance.OnShootedTarget ();

@@ -71,7 +71,7 @@ namespace Assets.Scripts
             try
             {
                 // The first line is the version, which ParsePlayerData has already matched.
-                var line = sr.ReadLine(); // skip version
+                sr.ReadLine(); // skip version
 
                 stream = sr.ReadToEnd();
                 if (isDecrypt)
@@ -168,7 +168,7 @@ namespace Assets.Scripts
                 return;
             }
 
-            var ok = ParsePlayerData(dataText.text, false);
+            ParsePlayerData(dataText.text, false);
         }
 
         public void UnlockMap(int mapid, int numStar)

@@ -18,7 +18,7 @@ namespace Assets.Scripts.Utils
 			get
 			{
 				object value;
-                bool ok = base.TryGetValue(key, out value);
+                base.TryGetValue(key, out value);
                 // TryGetValue leaves value at default, so an absent key returns null.
                 return value;
 			}
@@ -52,7 +52,7 @@ namespace Assets.Scripts.Utils
         public object this[object key] {
             get {
                 object value = null;
-                bool ok = base.TryGetValue(key, out value);
+                base.TryGetValue(key, out value);
                 return value;
             }
             set {
