@@ -8,7 +8,7 @@ public class CameraShake : MonoBehaviour
 	public float ShakeTime;
 	private float TempShakeTime;
 	public Transform CameraTransform;
-	Vector3 OriPRotation;
+	Vector3 OriginPosition;
 
 	// Use this for initialization
 	void Awake()
@@ -20,7 +20,7 @@ public class CameraShake : MonoBehaviour
 	{
 		// The rest position is captured on each enable, so moving the camera while disabled
 		// updates it.
-		OriPRotation = CameraTransform.localPosition;
+		OriginPosition = CameraTransform.localPosition;
 	}
 	
 	[ContextMenu("Shake")]
@@ -39,13 +39,13 @@ public class CameraShake : MonoBehaviour
 			yield return new WaitForFixedUpdate();
 			// Offsets from the captured rest position, not the current one, so the camera does not
 			// drift.
-			CameraTransform.localPosition = OriPRotation + Random.insideUnitSphere * ShakeAmmount;
+			CameraTransform.localPosition = OriginPosition + Random.insideUnitSphere * ShakeAmmount;
 			// Counts down in physics steps; with 0.5 s and a 0.02 s step that is 25 offsets.
 			TempShakeTime -= Time.fixedDeltaTime;
 		}
 		
 		TempShakeTime = 0.0f;
-		CameraTransform.localPosition = OriPRotation;
+		CameraTransform.localPosition = OriginPosition;
 
 	}
 

@@ -74,9 +74,9 @@ public class Gate : MonoBehaviour
 			{
 				var jointRope = target.GetComponents<Joint2D>();
 
-				foreach (var tern in jointRope)
+				foreach (var joint in jointRope)
 				{
-					if (tern.enabled)
+					if (joint.enabled)
 					{
 						return;
 					}
@@ -165,7 +165,6 @@ public class Gate : MonoBehaviour
                 rocket.GetComponent<Rigidbody2D>().velocity = output;
             }
             rocket.Pause(false);
-            rocket = null;
         }
 
         // The gate reopens only 1.2 seconds after sending a rocket.

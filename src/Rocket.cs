@@ -57,7 +57,7 @@ sealed internal class Rocket : MonoBehaviour // Use for controller: Create path,
 	private float _timeDraw;
 	    
 	private ConstantForce2D _constantForce;
-    private PolygonCollider2D _boxCollider;
+    private PolygonCollider2D _collider;
     private Animator _animator;
     private GameObject _lastTrajectory = null;
 
@@ -70,7 +70,7 @@ sealed internal class Rocket : MonoBehaviour // Use for controller: Create path,
 	{
         _constantForce = GetComponent<ConstantForce2D>();
 		rigidbody2d = GetComponent<Rigidbody2D>();
-		_boxCollider = GetComponent<PolygonCollider2D>();
+		_collider = GetComponent<PolygonCollider2D>();
 		// Expects child objects named "effect" and "bg".
 		_effectTrail = transform.FindChild("effect").GetComponent<ParticleSystem>();
         _effectTrail.gameObject.SetActive(false);
@@ -88,7 +88,7 @@ sealed internal class Rocket : MonoBehaviour // Use for controller: Create path,
     {
         _spriteRenderer.enabled = true;
         rigidbody2d.gravityScale = 1;
-        _boxCollider.isTrigger = false;
+        _collider.isTrigger = false;
         _canCollision = true;
 
         _allowChangeAngle = true;

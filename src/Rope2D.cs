@@ -77,9 +77,9 @@ public class Rope2D : MonoBehaviour
         {
             // This includes a Breakable on this object itself but skips inactive children.
             var childs = GetComponentsInChildren<Breakable>();
-            foreach (var breable in childs)
+            foreach (var breakable in childs)
             {
-                breable.Break();
+                breakable.Break();
             }
         }
     }

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Assets.Scripts.Wind.Pattern;
-using D = Assets.Scripts.Wind.Audio.AudioManager;
+using Assets.Scripts.Wind.Audio;
 
 /// <summary>
 /// Flies to the score counter when hit by a rocket or target, then destroys itself and reports the
@@ -65,7 +65,7 @@ sealed class Star : MonoBehaviour {
 		onHit = true;
 
 		GetComponent<SpriteRenderer> ().color = Color.white;
-		D.Instance.PlayAudio (sound,false,false);
+		AudioManager.Instance.PlayAudio (sound,false,false);
 
 		GetComponent<Animator> ().SetTrigger ("idle");
 

@@ -16,7 +16,6 @@ sealed class TimeBomb : NormalBomb {
 	[SerializeField]
 	AudioClip timerSound;
 
-	readonly int maxLenghtNumbber = 60;
 	void Awake(){
 		timerText = transform.FindChild ("text").GetComponent<SpriteFont> ();
 	}

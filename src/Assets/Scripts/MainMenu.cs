@@ -151,8 +151,8 @@ namespace Assets.Scripts
             {
                 if (hit.collider.gameObject.GetComponent<Sprite2DTapEvent>())
                 {
-                    var gameobj = hit.collider.gameObject.GetComponent<Sprite2DTapEvent>();
-                    gameobj.DoTapEvent();
+                    var tapEvent = hit.collider.gameObject.GetComponent<Sprite2DTapEvent>();
+                    tapEvent.DoTapEvent();
                 }
             }
         }

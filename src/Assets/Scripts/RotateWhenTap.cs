@@ -8,7 +8,7 @@ namespace Assets.Scripts
         [SerializeField]
         private float _angle;
         private float _angleOrigin;
-        private bool isRotated;
+        private bool isRotating;
         [HideInInspector]
         public float FinishAngle;
         // Use this for initialization
@@ -17,7 +17,7 @@ namespace Assets.Scripts
             _angleOrigin = transform.eulerAngles.z;
             // FinishAngle starts at the initial angle and then holds the target of the latest tap.
             FinishAngle = _angleOrigin;
-            isRotated = false;
+            isRotating = false;
         }
 
         public bool OnTap(Vector3 position)
@@ -28,9 +28,9 @@ namespace Assets.Scripts
         private bool ChangeDirection()
         {
             // Taps are ignored while a rotation tween is running.
-            if (isRotated) return false;
+            if (isRotating) return false;
 
-            isRotated = true;
+            isRotating = true;
 
             float tmp = transform.eulerAngles.z;
             tmp += _angle;
@@ -40,7 +40,7 @@ namespace Assets.Scripts
             LeanTween.rotateZ(gameObject, FinishAngle, 0.5f).setEase(LeanTweenType.easeInQuad).setOnComplete(
             delegate()
             {
-                isRotated = false;
+                isRotating = false;
             });
 
             return true;
