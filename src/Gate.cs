@@ -16,7 +16,6 @@ public class Gate : MonoBehaviour
     private bool                                pathFinding;
 
     Rocket rocket;
-    Vector2 output;
 
     // Use this for initialization
     void                                Start ()
@@ -140,9 +139,8 @@ public class Gate : MonoBehaviour
 		
         rocket.transform.eulerAngles = new Vector3(0, 0, MathUtils.GetAngleFromVector(output_speed));
         rocket.transform.position = targetPosition;
-        output = output_speed;
         IsGateOpen = false;
-		StartCoroutine(ResumeRocket(this.rocket, output));
+		StartCoroutine(ResumeRocket(this.rocket, output_speed));
     }
 
 
